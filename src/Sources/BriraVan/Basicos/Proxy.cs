@@ -1,0 +1,7 @@
+namespace BriraVan.Basicos
+{
+    [System.Runtime.InteropServices.ClassInterface(System.Runtime.InteropServices.ClassInterfaceType.AutoDual)]
+    public class Proxy
+    {
+    }
+}
