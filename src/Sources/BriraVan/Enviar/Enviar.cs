@@ -197,18 +197,18 @@ namespace BriraVan
 				//Criar arquivo com as caracteristicas informadas pelo usuario.
 				string curFile = "ReducaoZ-" + DataMovimento.ToDate("yyyy-MM-dd")+".xml";
 
-				if (Directory.Exists(CaminhoExportar + "\\ReducaoZExportados"))
+				if (Directory.Exists(Path.Combine(CaminhoExportar, "ReducaoZExportados")))
 				{
-					if (!Directory.Exists(CaminhoExportar + "\\ReducaoZExportados\\" + CodigoFilial.ToString() + "\\" + CodigoCaixa.ToString()))
+					if (!Directory.Exists(Path.Combine(CaminhoExportar, "ReducaoZExportados", CodigoFilial.ToString(), CodigoCaixa.ToString())))
 					{
-						Directory.CreateDirectory(CaminhoExportar + "\\ReducaoZExportados\\" + CodigoFilial.ToString() + "\\" + CodigoCaixa.ToString());
+						Directory.CreateDirectory(Path.Combine(CaminhoExportar, "ReducaoZExportados", CodigoFilial.ToString(), CodigoCaixa.ToString()));
 					}
 				}
 				else
 				{
-					Directory.CreateDirectory(CaminhoExportar + "\\ReducaoZExportados\\" + CodigoFilial.ToString() + "\\" + CodigoCaixa.ToString());
+					Directory.CreateDirectory(Path.Combine(CaminhoExportar, "ReducaoZExportados", CodigoFilial.ToString(), CodigoCaixa.ToString()));
 				}
-				File.Copy(gerarXML.sDirArqXML, CaminhoExportar + "\\ReducaoZExportados\\" + CodigoFilial.ToString() + "\\" + CodigoCaixa.ToString() + "\\" + curFile, true);
+				File.Copy(gerarXML.sDirArqXML, Path.Combine(CaminhoExportar, "ReducaoZExportados", CodigoFilial.ToString(), CodigoCaixa.ToString(), curFile), true);
 				File.Delete(gerarXML.sDirArqXML);
 
 				//Remove o arquivo criado para no final o control retornar o caminho correto.
@@ -243,18 +243,18 @@ namespace BriraVan
 				//Criar arquivo com as caracteristicas informadas pelo usuario.
 				string curFile = "Estoque-" + DataMovimento.ToDate("yyyy-MM-dd") + ".xml";
 
-				if (Directory.Exists(CaminhoExportar + "\\EstoqueExportados"))
+				if (Directory.Exists(Path.Combine(CaminhoExportar, "EstoqueExportados")))
 				{
-					if (!Directory.Exists(CaminhoExportar + "\\EstoqueExportados\\" + CodigoFilial.ToString()))
+					if (!Directory.Exists(Path.Combine(CaminhoExportar, "EstoqueExportados", CodigoFilial.ToString())))
 					{
-						Directory.CreateDirectory(CaminhoExportar + "\\EstoqueExportados\\" + CodigoFilial.ToString());
+						Directory.CreateDirectory(Path.Combine(CaminhoExportar, "EstoqueExportados", CodigoFilial.ToString()));
 					}
 				}
 				else
 				{
-					Directory.CreateDirectory(CaminhoExportar + "\\EstoqueExportados\\" + CodigoFilial.ToString());
+					Directory.CreateDirectory(Path.Combine(CaminhoExportar, "EstoqueExportados", CodigoFilial.ToString()));
 				}
-				File.Copy(gerarXML.sDirArqXML, CaminhoExportar + "\\EstoqueExportados\\" + CodigoFilial.ToString() + "\\" + curFile, true);
+				File.Copy(gerarXML.sDirArqXML, Path.Combine(CaminhoExportar, "EstoqueExportados", CodigoFilial.ToString(), curFile), true);
 				File.Delete(gerarXML.sDirArqXML);
 
 				//Remove o arquivo criado para no final o control retornar o caminho correto.
