@@ -31,6 +31,9 @@ namespace BriraVan.WebService
                 sURL = objWSDL.UrlWebService.urlProducao;
             }
 
+            // Aponta para outro servidor (ex.: o substituto em stubs/) quando definido
+            sURL = Environment.GetEnvironmentVariable("BRIRAVAN_URL_WEBSERVICE") ?? sURL;
+
             if (sURL.Trim() == "")
             {
                 throw new Exception("Não foi encontrada a URL do WebService no ambiente de " + _eTpAmb.ToString() + " para a uf " + _cUF.ToString() + ".");
