@@ -11,6 +11,7 @@ namespace BriraVan.XML
         public int SituacaoOperacaoCodigo { get; set; }
         public string SituacaoOperacaoDescricao { get; set; }
 
+        [XmlArrayItem("Evento")]
         public List<FiscoRespostaConsultarHistoricoEvento> Eventos { get; set; }
 
         public FiscoRespostaConsultarHistoricoArquivo()
