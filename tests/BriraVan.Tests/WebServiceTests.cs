@@ -1,0 +1,178 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using BlocoXWebService;
+using BriraVan.Basicos;
+using BriraVan.XML;
+using Xunit;
+
+namespace BriraVan.Tests
+{
+    /// <summary>O substituto do web service Bloco X num porto livre de 127.0.0.1, e a biblioteca apontada para ele</summary>
+    public sealed class ServicoBlocoX : IDisposable
+    {
+        public const string Variavel = "BRIRAVAN_URL_WEBSERVICE";
+        readonly ServidorBlocoX servidor;
+
+        public ServicoBlocoX()
+        {
+            string url = UrlLivre();
+            servidor = new ServidorBlocoX(url);
+            Environment.SetEnvironmentVariable(Variavel, url);
+        }
+
+        public static string UrlLivre()
+        {
+            TcpListener porta = new TcpListener(IPAddress.Loopback, 0);
+            porta.Start();
+            int numero = ((IPEndPoint)porta.LocalEndpoint).Port;
+            porta.Stop();
+            return "http://127.0.0.1:" + numero + "/";
+        }
+
+        public void Dispose()
+        {
+            servidor.Dispose();
+            Environment.SetEnvironmentVariable(Variavel, null);
+        }
+    }
+
+    public class WebServiceTests : IClassFixture<ServicoBlocoX>
+    {
+        const int UF = 42, Processado = 1, Rejeitado = 2, Cancelado = 3;
+        const enumTpAmb Ambiente = enumTpAmb.Homologacao;
+        readonly Enviar enviar = Auxiliar.NovoEnviar(Auxiliar.NovaPasta());
+
+        string EnviarReducaoZ(string ie = "255555555")
+        {
+            FiscoResposta resposta = enviar.EnviarConsultarReducaoZ(Auxiliar.NovaReducaoZ(ie), "", UF, Ambiente);
+            Assert.True(Processado == resposta.Codigo, resposta.Mensagem);
+            return resposta.Recibo;
+        }
+
+        [Fact]
+        public void EnviarConsultarReducaoZ_envia_e_depois_consulta_pelo_recibo()
+        {
+            FiscoResposta envio = enviar.EnviarConsultarReducaoZ(Auxiliar.NovaReducaoZ(), null, UF, Ambiente);
+            Assert.Equal(Processado, envio.Codigo);
+            Assert.Equal("Processado", envio.CodigoDescricao);
+            Assert.Matches(@"^\w{8}(\.\w{8}){3}$", envio.Recibo);
+            Assert.True(File.Exists(envio.CaminhoXML));
+
+            FiscoResposta consulta = enviar.EnviarConsultarReducaoZ(null, envio.Recibo, UF, Ambiente);
+            Assert.Equal(Processado, consulta.Codigo);
+            Assert.Equal(envio.Recibo, consulta.Recibo);
+        }
+
+        [Fact]
+        public void EnviarEstoque_e_EnviarConsultarEstoque()
+        {
+            FiscoResposta envio = enviar.EnviarEstoque(Auxiliar.NovoEstoque(), UF, Ambiente);
+            Assert.Equal(Processado, envio.Codigo);
+
+            FiscoResposta outroEnvio = enviar.EnviarConsultarEstoque(Auxiliar.NovoEstoque(data: "2026-12-31"), "", UF, Ambiente);
+            Assert.Equal(Processado, outroEnvio.Codigo);
+            Assert.NotEqual(envio.Recibo, outroEnvio.Recibo);
+
+            FiscoResposta consulta = enviar.EnviarConsultarEstoque(null, envio.Recibo, UF, Ambiente);
+            Assert.Equal(Processado, consulta.Codigo);
+            Assert.Equal(envio.Recibo, consulta.Recibo);
+        }
+
+        [Fact]
+        public void Cancelar_e_Reprocessar_mudam_a_situacao_que_Consultar_devolve()
+        {
+            string recibo = EnviarReducaoZ();
+
+            Assert.Equal(Cancelado, enviar.CancelarArquivo(recibo, "Emitida por engano", UF, Ambiente).Codigo);
+            Assert.Equal(Cancelado, enviar.Consultar(recibo, UF, Ambiente).Codigo);
+
+            Assert.Equal(Processado, enviar.Reprocessar(recibo, "Enviar de novo", UF, Ambiente).Codigo);
+            Assert.Equal(Processado, enviar.Consultar(recibo, UF, Ambiente).Codigo);
+        }
+
+        [Fact]
+        public void ConsultarHistoricoArquivo_devolve_os_eventos_em_ordem()
+        {
+            string recibo = EnviarReducaoZ();
+            enviar.CancelarArquivo(recibo, "Emitida por engano", UF, Ambiente);
+
+            FiscoRespostaConsultarHistoricoArquivo historico = enviar.ConsultarHistoricoArquivo(recibo, UF, Ambiente);
+
+            Assert.Equal(0, historico.SituacaoOperacaoCodigo);
+            Assert.Equal(new[] { Processado, Cancelado }, historico.Eventos.Select(e => e.Codigo));
+            Assert.Contains("Emitida por engano", historico.Eventos[1].Descricao);
+            Assert.False(string.IsNullOrEmpty(historico.Eventos[0].DataHora));
+        }
+
+        [Fact]
+        public async Task ConsultarPendenciasContribuinte_conta_o_arquivo_recusado()
+        {
+            const string ie = "251234567";
+            EnviarReducaoZ(ie);
+            enviar.EnviarEstoque(Auxiliar.NovoEstoque(ie, "2026-11-30"), UF, Ambiente);
+            // Sem certificado nesta Enviar; clsObjetos é estático e ainda guarda o dos testes anteriores
+            clsObjetos.x509Cert = null;
+            enviar.CaminhoCertificado = null;
+            string recusado = enviar.EnviarConsultarReducaoZ(Auxiliar.NovaReducaoZ(ie, "2026-12-10"), "", UF, Ambiente).Recibo;
+
+            FiscoResposta resposta = enviar.ConsultarPendenciasContribuinte(ie, UF, Ambiente);
+            Assert.Equal(0, resposta.Codigo);
+            Assert.EndsWith("-result.xml", resposta.CaminhoXML);
+            Assert.Contains(recusado, File.ReadAllText(resposta.CaminhoXML));
+
+            RespostaConsultarPendenciasContribuinte pendencias = await enviar.ConsultarPendenciasContribuinteObjeto(ie, UF, Ambiente);
+            Assert.Equal(long.Parse(ie), pendencias.IE);
+            Assert.Equal(new DateTime(2026, 12, 9), pendencias.DataInicioObrigacao);
+            Assert.True(pendencias.TransmiteEstoque);
+            RespostaConsultarPendenciasContribuinteEcf ecf = Assert.Single(pendencias.ReducoesZ);
+            Assert.Equal("BE0123456789", ecf.NumeroFabricacaoEcf);
+            Assert.Equal(1, ecf.QuantidadePendencias);
+            Assert.Equal(Rejeitado, Assert.Single(ecf.Pendencias).Codigo);
+            Assert.Equal(0, pendencias.Estoques.QuantidadePendencias);
+        }
+
+        [Fact]
+        public void Recibo_desconhecido_volta_como_erro_do_servico()
+        {
+            FiscoResposta resposta = enviar.Consultar("0000.0000", UF, Ambiente);
+            Assert.Equal(1, resposta.Codigo);
+            Assert.Equal("Recibo não encontrado: 0000.0000(Erro ao enviar)", resposta.CodigoDescricao);
+
+            Assert.Equal(1, enviar.ConsultarHistoricoArquivo("0000.0000", UF, Ambiente).SituacaoOperacaoCodigo);
+        }
+
+        [Fact]
+        public void Arquivo_sem_certificado_e_recusado()
+        {
+            // Sem certificado nesta Enviar; clsObjetos é estático e ainda guarda o dos testes anteriores
+            clsObjetos.x509Cert = null;
+            enviar.CaminhoCertificado = null;
+
+            FiscoResposta resposta = enviar.EnviarConsultarReducaoZ(Auxiliar.NovaReducaoZ(), "", UF, Ambiente);
+
+            Assert.Equal(Rejeitado, resposta.Codigo);
+            Assert.Equal("Arquivo sem assinatura digital", resposta.Mensagem);
+        }
+
+        [Fact]
+        public void Servico_que_nao_responde_da_codigo_999()
+        {
+            string url = Environment.GetEnvironmentVariable(ServicoBlocoX.Variavel);
+            Environment.SetEnvironmentVariable(ServicoBlocoX.Variavel, ServicoBlocoX.UrlLivre());
+            try
+            {
+                FiscoResposta resposta = enviar.Consultar("0000.0000", UF, Ambiente);
+                Assert.Equal(999, resposta.Codigo);
+                Assert.False(string.IsNullOrEmpty(resposta.Mensagem));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable(ServicoBlocoX.Variavel, url);
+            }
+        }
+    }
+}
