@@ -89,10 +89,10 @@ namespace BriraVan.Tests
             return erros;
         }
 
-        /// <summary>Confere a assinatura no XML como a biblioteca o envia: recarregado sem espaços</summary>
+        /// <summary>Confere a assinatura no arquivo tal como está, que é como vai num zip</summary>
         public static bool AssinaturaValida(string arquivoXml)
         {
-            XmlDocument doc = new XmlDocument { PreserveWhitespace = false };
+            XmlDocument doc = new XmlDocument { PreserveWhitespace = true };
             doc.Load(arquivoXml);
             XmlNodeList assinaturas = doc.GetElementsByTagName("Signature", SignedXml.XmlDsigNamespaceUrl);
             if (assinaturas.Count != 1)

@@ -50,6 +50,9 @@ namespace BriraVan.Basicos
             signedXml.ComputeSignature();
 
             doc.GetElementsByTagName(TagAssinatura)[0].AppendChild(doc.ImportNode(signedXml.GetXml(), true));
+
+            // Grava sem indentar: o arquivo fica como foi assinado, também quando vai num zip tal como está
+            doc.PreserveWhitespace = true;
             doc.Save(caminhoXml);
         }
     }
