@@ -535,6 +535,7 @@ namespace BriraVan.WebService
                 {
                     string er = erro.Message;
                 }
+            }
 
                 using (FileStream fs = new FileStream(dirZip, FileMode.Open))
                 {
@@ -542,7 +543,6 @@ namespace BriraVan.WebService
                     fs.Read(bin, 0, (int)fs.Length);
                     sbXML = new StringBuilder(Convert.ToBase64String(bin));
                 }
-            }
 
             soapEnvelopeDocument.LoadXml(soapEnvelopTransmitirArquivo(sbXML.ToString()));
             return soapEnvelopeDocument;

@@ -246,6 +246,7 @@ namespace BriraVan.XML
                 byte[] bArquivoZip = File.ReadAllBytes(caminhoZip);
 
                 sXMLString = Convert.ToBase64String(bArquivoZip);
+                sDirArqXML = caminhoZip;
             }
             catch (Exception ex)
             {

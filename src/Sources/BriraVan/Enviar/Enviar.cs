@@ -143,6 +143,9 @@ namespace BriraVan
 				string sArquivoZIP = DateTime.Now.ToString().Replace("/", "").Replace(":", "").Replace(" ", "") + ".zip";
 				string sArqDestinoXML = Path.Combine(Environment.CurrentDirectory + @"/ARQ_REQUISITO_XXVI" , sArquivoZIP);
 
+				if (!Directory.Exists(Path.GetDirectoryName(sArqDestinoXML)))
+					Directory.CreateDirectory(Path.GetDirectoryName(sArqDestinoXML));
+
 				//Cria o ZIP
                 ZipFile.CreateFromDirectory(sCarpetaZIP, sArqDestinoXML);
 
