@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -133,6 +134,36 @@ namespace BriraVan.Tests
             Assert.Equal(1, ecf.QuantidadePendencias);
             Assert.Equal(Rejeitado, Assert.Single(ecf.Pendencias).Codigo);
             Assert.Equal(0, pendencias.Estoques.QuantidadePendencias);
+        }
+
+        [Fact]
+        public void EnviarRequisitoXXVI_compacta_a_pasta_e_envia_o_zip()
+        {
+            string requisitos = Path.Combine(enviar.PastaDestinoXml, "requisitos");
+            Assert.True(enviar.GerarExportarArquivoReducaoZ(Auxiliar.NovaReducaoZ(), requisitos, 1, 1, "2026-12-09"));
+            string pastaZip = Path.Combine(Environment.CurrentDirectory, "ARQ_REQUISITO_XXVI");
+            if (Directory.Exists(pastaZip))
+                Directory.Delete(pastaZip, true);
+
+            FiscoResposta soZip = enviar.EnviarRequisitoXXVI(requisitos, UF, Ambiente, false);
+            Assert.Equal(0, soZip.Codigo);
+            Assert.Equal("", soZip.Recibo);
+            using (ZipArchive zip = ZipFile.OpenRead(soZip.LocalArquivoZip))
+                Assert.Equal("ReducaoZ-2026-12-09.xml", Assert.Single(zip.Entries).Name);
+            File.Delete(soZip.LocalArquivoZip);
+
+            FiscoResposta envio = enviar.EnviarRequisitoXXVI(requisitos, UF, Ambiente, true);
+            Assert.True(Processado == envio.Codigo, envio.Mensagem);
+            Assert.Equal(Processado, enviar.Consultar(envio.Recibo, UF, Ambiente).Codigo);
+            Assert.True(File.Exists(envio.LocalArquivoZip));
+        }
+
+        [Fact]
+        public void EnviarRequisitoXXVI_de_pasta_inexistente_da_codigo_999()
+        {
+            FiscoResposta resposta = enviar.EnviarRequisitoXXVI(Path.Combine(enviar.PastaDestinoXml, "nao-existe"), UF, Ambiente, true);
+            Assert.Equal(999, resposta.Codigo);
+            Assert.Equal("", resposta.LocalArquivoZip);
         }
 
         [Fact]
