@@ -76,18 +76,15 @@ namespace BlocoXWebService
                     envelope.LoadXml(leitor.ReadToEnd());
                 XmlElement operacao = envelope.GetElementsByTagName("Body", Soap.NamespaceName)[0].ChildNodes.OfType<XmlElement>().First();
                 string pXml = operacao["pXml"]?.InnerText;
-                XElement resposta;
-                lock (arquivos)
+                // Os pedidos são atendidos um de cada vez (o laço de Atender), sem concorrência sobre arquivos
+                XElement resposta = operacao.LocalName switch
                 {
-                    resposta = operacao.LocalName switch
-                    {
-                        "TransmitirArquivo" => Transmitir(Convert.FromBase64String(operacao["pXmlCompactado"].InnerText)),
-                        "ConsultarProcessamentoArquivo" or "ReprocessarArquivo" or "CancelarArquivo" => Manutencao(operacao.LocalName, XElement.Parse(pXml)),
-                        "ConsultarHistoricoArquivo" => Historico(XElement.Parse(pXml)),
-                        "ConsultarPendenciasContribuinte" => Pendencias(XElement.Parse(pXml)),
-                        _ => throw new NotSupportedException("Operação desconhecida: " + operacao.LocalName)
-                    };
-                }
+                    "TransmitirArquivo" => Transmitir(Convert.FromBase64String(operacao["pXmlCompactado"].InnerText)),
+                    "ConsultarProcessamentoArquivo" or "ReprocessarArquivo" or "CancelarArquivo" => Manutencao(operacao.LocalName, XElement.Parse(pXml)),
+                    "ConsultarHistoricoArquivo" => Historico(XElement.Parse(pXml)),
+                    "ConsultarPendenciasContribuinte" => Pendencias(XElement.Parse(pXml)),
+                    _ => throw new NotSupportedException("Operação desconhecida: " + operacao.LocalName)
+                };
                 corpo = new XElement(Ns + (operacao.LocalName + "Response"),
                     new XElement(Ns + (operacao.LocalName + "Result"), resposta.ToString(SaveOptions.DisableFormatting)));
             }
