@@ -314,7 +314,7 @@ namespace BriraVan.WebService
             var WebRequest = (HttpWebRequest)HttpWebRequest.Create(sURL);
 
             //Convert o Xml no buffer
-            var buffer = Encoding.ASCII.GetBytes(soapEnvelopeXml.OuterXml);
+            var buffer = Encoding.UTF8.GetBytes(soapEnvelopeXml.OuterXml);
 
             WebRequest.Timeout = Basicos.clsObjetos.Timeout;
             WebRequest.ContentType = "text/xml; charset=\"utf-8\"; action=" + sURL + "/" + sAction;
@@ -345,7 +345,7 @@ namespace BriraVan.WebService
             var WebRequest = (HttpWebRequest)HttpWebRequest.Create(sURL);
 
             //Convert o Xml no buffer
-            var buffer = Encoding.ASCII.GetBytes(soapEnvelopeXml.OuterXml);
+            var buffer = Encoding.UTF8.GetBytes(soapEnvelopeXml.OuterXml);
 
             WebRequest.Timeout = Basicos.clsObjetos.Timeout;
             WebRequest.ContentType = "text/xml; charset=\"utf-8\"; action=" + sURL + "/" + sAction;
