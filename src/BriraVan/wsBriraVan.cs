@@ -321,6 +321,10 @@ namespace BriraVan.WebService
             WebRequest.Method = "POST";
             WebRequest.ContentLength = buffer.Length;
 
+            //Certificado do contribuinte para a autenticação TLS do cliente
+            if (certificado != null)
+                WebRequest.ClientCertificates.Add(certificado);
+
             Stream newStream = WebRequest.GetRequestStream();
 
             //Grava o stream
@@ -351,6 +355,10 @@ namespace BriraVan.WebService
             WebRequest.ContentType = "text/xml; charset=\"utf-8\"; action=" + sURL + "/" + sAction;
             WebRequest.Method = "POST";
             WebRequest.ContentLength = buffer.Length;
+
+            //Certificado do contribuinte para a autenticação TLS do cliente
+            if (certificado != null)
+                WebRequest.ClientCertificates.Add(certificado);
 
             Stream newStream = await WebRequest.GetRequestStreamAsync();
 

@@ -3,7 +3,9 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using BlocoXWebService;
 using BriraVan.Basicos;
@@ -164,6 +166,43 @@ namespace BriraVan.Tests
             FiscoResposta resposta = enviar.EnviarRequisitoXXVI(Path.Combine(enviar.PastaDestinoXml, "nao-existe"), UF, Ambiente, true);
             Assert.Equal(999, resposta.Codigo);
             Assert.Equal("", resposta.LocalArquivoZip);
+        }
+
+        /// <summary>Um servidor TLS em 127.0.0.1 que pede o certificado do cliente: o hash do que a chamada apresentou</summary>
+        static async Task<string> CertificadoApresentado(Func<Task> chamada)
+        {
+            string url = Environment.GetEnvironmentVariable(ServicoBlocoX.Variavel);
+            TcpListener porta = new TcpListener(IPAddress.Loopback, 0);
+            porta.Start();
+            Environment.SetEnvironmentVariable(ServicoBlocoX.Variavel, "https://127.0.0.1:" + ((IPEndPoint)porta.LocalEndpoint).Port + "/");
+            ServicePointManager.ServerCertificateValidationCallback = (s, c, cadeia, erros) => true;
+            try
+            {
+                Task<X509Certificate> servidor = Task.Run(async () =>
+                {
+                    using TcpClient cliente = await porta.AcceptTcpClientAsync();
+                    using SslStream ssl = new SslStream(cliente.GetStream(), false, (s, c, cadeia, erros) => true);
+                    await ssl.AuthenticateAsServerAsync(Auxiliar.NovoCertificado(), true, false);
+                    return ssl.RemoteCertificate;
+                });
+                await chamada();
+                porta.Stop();
+                return (await servidor)?.GetCertHashString();
+            }
+            finally
+            {
+                ServicePointManager.ServerCertificateValidationCallback = null;
+                Environment.SetEnvironmentVariable(ServicoBlocoX.Variavel, url);
+            }
+        }
+
+        [Fact]
+        public async Task Pedidos_apresentam_o_certificado_do_contribuinte()
+        {
+            string certificado = X509CertificateLoader.LoadPkcs12FromFile(enviar.CaminhoCertificado, Auxiliar.PIN).GetCertHashString();
+
+            Assert.Equal(certificado, await CertificadoApresentado(() => Task.Run(() => enviar.Consultar("0000.0000", UF, Ambiente))));
+            Assert.Equal(certificado, await CertificadoApresentado(() => Record.ExceptionAsync(() => enviar.ConsultarPendenciasContribuinteObjeto("255555555", UF, Ambiente))));
         }
 
         [Fact]
