@@ -467,7 +467,7 @@ namespace BriraVan.WebService
                     catch (Exception erro)
                     {
 
-                        string er = erro.Message;
+                        throw new Exception("Ocorreu um erro ao gerar o arquivo zip " + dirZip + ". \nErro: " + erro.Message, erro);
                     }
 
                     using (System.IO.FileStream fs = new System.IO.FileStream(dirZip, System.IO.FileMode.Open))
@@ -541,7 +541,7 @@ namespace BriraVan.WebService
 
                 catch (Exception erro)
                 {
-                    string er = erro.Message;
+                    throw new Exception("Ocorreu um erro ao gerar o arquivo zip " + dirZip + ". \nErro: " + erro.Message, erro);
                 }
             }
 

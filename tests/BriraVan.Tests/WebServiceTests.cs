@@ -9,6 +9,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using BlocoXWebService;
 using BriraVan.Basicos;
+using BriraVan.WebService;
 using BriraVan.XML;
 using Xunit;
 
@@ -166,6 +167,16 @@ namespace BriraVan.Tests
             FiscoResposta resposta = enviar.EnviarRequisitoXXVI(Path.Combine(enviar.PastaDestinoXml, "nao-existe"), UF, Ambiente, true);
             Assert.Equal(999, resposta.Codigo);
             Assert.Equal("", resposta.LocalArquivoZip);
+        }
+
+        [Fact]
+        public void Xml_que_nao_se_compacta_nao_e_transmitido()
+        {
+            string arquivo = Path.Combine(enviar.PastaDestinoXml, "ReducaoZ-ilegivel.xml");
+            File.WriteAllText(arquivo, "isto não é xml");
+
+            Exception erro = Assert.Throws<Exception>(() => new clsWebService(UF, Ambiente).Enviar(arquivo));
+            Assert.StartsWith("Ocorreu um erro ao gerar o arquivo zip", erro.Message);
         }
 
         /// <summary>Um servidor TLS em 127.0.0.1 que pede o certificado do cliente: o hash do que a chamada apresentou</summary>
