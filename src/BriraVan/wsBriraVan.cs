@@ -409,6 +409,7 @@ namespace BriraVan.WebService
             xml.Save(xmlWriter);
             xmlWriter.Close();
 
+            sbXML.Replace("&", "&amp;");
             sbXML.Replace("<", "&lt;");
             sbXML.Replace(">", "&gt;");
 
@@ -600,7 +601,7 @@ namespace BriraVan.WebService
 
             StringBuilder sb = new StringBuilder();
 
-            xml = xml.Replace("<", "&lt;").Replace(">", "&gt;");
+            xml = xml.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
 
             sb.AppendFormat(@"<?xml version=""1.0"" encoding=""utf-8""?>
                                   <soap:Envelope xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" 

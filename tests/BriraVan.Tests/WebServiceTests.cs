@@ -102,13 +102,13 @@ namespace BriraVan.Tests
         public void ConsultarHistoricoArquivo_devolve_os_eventos_em_ordem()
         {
             string recibo = EnviarReducaoZ();
-            enviar.CancelarArquivo(recibo, "Redução Z emitida em duplicidade", UF, Ambiente);
+            enviar.CancelarArquivo(recibo, "Redução Z emitida em duplicidade & por engano", UF, Ambiente);
 
             FiscoRespostaConsultarHistoricoArquivo historico = enviar.ConsultarHistoricoArquivo(recibo, UF, Ambiente);
 
             Assert.Equal(0, historico.SituacaoOperacaoCodigo);
             Assert.Equal(new[] { Processado, Cancelado }, historico.Eventos.Select(e => e.Codigo));
-            Assert.Contains("Redução Z emitida em duplicidade", historico.Eventos[1].Descricao);
+            Assert.Contains("Redução Z emitida em duplicidade & por engano", historico.Eventos[1].Descricao);
             Assert.False(string.IsNullOrEmpty(historico.Eventos[0].DataHora));
         }
 
