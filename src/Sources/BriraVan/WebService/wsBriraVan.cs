@@ -81,11 +81,11 @@ namespace BriraVan.WebService
             return retorno;
         }
 
-        public FiscoResposta Consultar(string xmlManutecao, string sDirArqXML)
+        public FiscoResposta Consultar(string xmlManutencao, string sDirArqXML)
         {
             string xml = string.Empty;
 
-            XmlDocument soapEnvelope = CreateSoapEnvelopeConsultar(xmlManutecao);
+            XmlDocument soapEnvelope = CreateSoapEnvelopeConsultar(xmlManutencao);
             xml = RequestWebService(soapEnvelope, "ConsultarProcessamentoArquivo", Basicos.clsObjetos.x509Cert);
 
             XmlDocument doc = new XmlDocument { PreserveWhitespace = false };
@@ -142,11 +142,11 @@ namespace BriraVan.WebService
             return doc.GetElementsByTagName("ConsultarPendenciasContribuinteResult").Item(0).InnerText;
         }
 
-        public FiscoResposta ReprocessarArquivo(string xmlManutecao)
+        public FiscoResposta ReprocessarArquivo(string xmlManutencao)
         {
             string Xml = string.Empty;
 
-            XmlDocument soapEnvelope = CreateSoapEnvelopeReprocessarArquivo(xmlManutecao);
+            XmlDocument soapEnvelope = CreateSoapEnvelopeReprocessarArquivo(xmlManutencao);
             Xml = RequestWebService(soapEnvelope, "ReprocessarArquivo", Basicos.clsObjetos.x509Cert);
 
             XmlDocument doc = new XmlDocument { PreserveWhitespace = false };
@@ -156,11 +156,11 @@ namespace BriraVan.WebService
             return LerXML(Xml, Basicos.enumTpOperacao.ConsultaArquivo);
         }
 
-        public FiscoResposta CancelarArquivo(string xmlManutecao)
+        public FiscoResposta CancelarArquivo(string xmlManutencao)
         {
             string Xml = string.Empty;
 
-            XmlDocument soapEnvelope = CreateSoapEnvelopeCancelarArquivo(xmlManutecao);
+            XmlDocument soapEnvelope = CreateSoapEnvelopeCancelarArquivo(xmlManutencao);
             Xml = RequestWebService(soapEnvelope, "CancelarArquivo", Basicos.clsObjetos.x509Cert);
 
             XmlDocument doc = new XmlDocument { PreserveWhitespace = false };
@@ -175,7 +175,7 @@ namespace BriraVan.WebService
 
             string Xml = string.Empty;
 
-            XmlDocument soapEnvelope = CreateSoapEnvelopeConsultarProcessamentoArquivo(xmlRecibo);
+            XmlDocument soapEnvelope = CreateSoapEnvelopeConsultarHistoricoArquivo(xmlRecibo);
             Xml = RequestWebService(soapEnvelope, "ConsultarHistoricoArquivo", Basicos.clsObjetos.x509Cert);
 
             XmlDocument doc = new XmlDocument { PreserveWhitespace = false };
@@ -278,29 +278,29 @@ namespace BriraVan.WebService
                 xml.Save(sDirArqRet);
             }
 
-            XmlNodeList uid1 = xml.GetElementsByTagName("SituacaoProcessamentoCodigo");
-            XmlNodeList uid2 = xml.GetElementsByTagName("SituacaoProcessamentoDescricao");
-            XmlNodeList uid3 = xml.GetElementsByTagName("Mensagem");
-            XmlNodeList uid4 = xml.GetElementsByTagName("Recibo");
+            XmlNodeList codigo = xml.GetElementsByTagName("SituacaoProcessamentoCodigo");
+            XmlNodeList descricao = xml.GetElementsByTagName("SituacaoProcessamentoDescricao");
+            XmlNodeList mensagem = xml.GetElementsByTagName("Mensagem");
+            XmlNodeList recibo = xml.GetElementsByTagName("Recibo");
 
-            if (uid1.Count > 0)
+            if (codigo.Count > 0)
             {
-                retorno.Codigo = Convert.ToInt32(uid1.Item(0).InnerText);
+                retorno.Codigo = Convert.ToInt32(codigo.Item(0).InnerText);
             }
 
-            if (uid2.Count > 0)
+            if (descricao.Count > 0)
             {
-                retorno.CodigoDescricao = uid2.Item(0).InnerText;
+                retorno.CodigoDescricao = descricao.Item(0).InnerText;
             }
 
-            if (uid3.Count > 0)
+            if (mensagem.Count > 0)
             {
-                retorno.Mensagem = uid3.Item(0).InnerText;
+                retorno.Mensagem = mensagem.Item(0).InnerText;
             }
 
-            if (uid4.Count > 0)
+            if (recibo.Count > 0)
             {
-                retorno.Recibo = uid4.Item(0).InnerText;
+                retorno.Recibo = recibo.Item(0).InnerText;
             }
             return retorno;
         }
@@ -334,8 +334,8 @@ namespace BriraVan.WebService
 
             //Abre o response
             var strRetorno = ((HttpWebResponse)WebRequest.GetResponse()).GetResponseStream();
-            var requestReader = new StreamReader(strRetorno, Encoding.UTF8);
-            string soapResult = requestReader.ReadToEnd();
+            var responseReader = new StreamReader(strRetorno, Encoding.UTF8);
+            string soapResult = responseReader.ReadToEnd();
 
             return soapResult;
         }
@@ -369,8 +369,8 @@ namespace BriraVan.WebService
 
             //Abre o response
             var strRetorno = ((HttpWebResponse)await WebRequest.GetResponseAsync()).GetResponseStream();
-            var requestReader = new StreamReader(strRetorno, Encoding.UTF8);
-            string soapResult = await requestReader.ReadToEndAsync();
+            var responseReader = new StreamReader(strRetorno, Encoding.UTF8);
+            string soapResult = await responseReader.ReadToEndAsync();
 
             return soapResult;
         }
@@ -576,23 +576,23 @@ namespace BriraVan.WebService
         {
             return CreateSoapEnvelope_pXml("ConsultarProcessamentoArquivo", xmlManutencao);
         }
-        private XmlDocument CreateSoapEnvelopeConsultarPendencias(string xmlManutencao)
+        private XmlDocument CreateSoapEnvelopeConsultarPendencias(string xmlPendencia)
         {
-            return CreateSoapEnvelope_pXml("ConsultarPendenciasContribuinte", xmlManutencao);
+            return CreateSoapEnvelope_pXml("ConsultarPendenciasContribuinte", xmlPendencia);
         }
 
-        private XmlDocument CreateSoapEnvelopeConsultarProcessamentoArquivo(string xmlRecibo)
+        private XmlDocument CreateSoapEnvelopeConsultarHistoricoArquivo(string xmlRecibo)
         {
             return CreateSoapEnvelope_pXml("ConsultarHistoricoArquivo", xmlRecibo);
         }
 
-        private XmlDocument CreateSoapEnvelopeReprocessarArquivo(string xmlRecibo)
+        private XmlDocument CreateSoapEnvelopeReprocessarArquivo(string xmlManutencao)
         {
-            return CreateSoapEnvelope_pXml("ReprocessarArquivo", xmlRecibo);
+            return CreateSoapEnvelope_pXml("ReprocessarArquivo", xmlManutencao);
         }
-        private XmlDocument CreateSoapEnvelopeCancelarArquivo(string xmlRecibo)
+        private XmlDocument CreateSoapEnvelopeCancelarArquivo(string xmlManutencao)
         {
-            return CreateSoapEnvelope_pXml("CancelarArquivo", xmlRecibo);
+            return CreateSoapEnvelope_pXml("CancelarArquivo", xmlManutencao);
         }
 
         private XmlDocument CreateSoapEnvelope_pXml(string nomeServico, string xml)
