@@ -139,21 +139,20 @@ namespace BriraVan
 				// Configura a DLL para usar o certificado
 				SetConfig();
 
-				string sCarpetaZIP = caminhoPastaRequisitos;
 				string sArquivoZIP = DateTime.Now.ToString().Replace("/", "").Replace(":", "").Replace(" ", "") + ".zip";
-				string sArqDestinoXML = Path.Combine(Environment.CurrentDirectory + @"/ARQ_REQUISITO_XXVI" , sArquivoZIP);
+				string sArqDestinoZIP = Path.Combine(Environment.CurrentDirectory + @"/ARQ_REQUISITO_XXVI" , sArquivoZIP);
 
-				if (!Directory.Exists(Path.GetDirectoryName(sArqDestinoXML)))
-					Directory.CreateDirectory(Path.GetDirectoryName(sArqDestinoXML));
+				if (!Directory.Exists(Path.GetDirectoryName(sArqDestinoZIP)))
+					Directory.CreateDirectory(Path.GetDirectoryName(sArqDestinoZIP));
 
 				//Cria o ZIP
-                ZipFile.CreateFromDirectory(sCarpetaZIP, sArqDestinoXML);
+                ZipFile.CreateFromDirectory(caminhoPastaRequisitos, sArqDestinoZIP);
 
 				if (enviarArquivo)
 				{
 					//// Gera o XML conforme a empresa e a redução z
 					clsGerarXML gerarXML = new clsGerarXML();
-					gerarXML.GerarArquivoZip(sArqDestinoXML);
+					gerarXML.GerarArquivoZip(sArqDestinoZIP);
 
 					// Cria a instancia do WebService
 					clsWebService webService = new clsWebService(cUF, eTpAmb);
@@ -162,7 +161,7 @@ namespace BriraVan
 					Resposta = webService.Enviar(gerarXML.sDirArqXML);
 				}
 
-				Resposta.LocalArquivoZip = sArqDestinoXML;
+				Resposta.LocalArquivoZip = sArqDestinoZIP;
 				return Resposta;
 			}
 			catch (Exception ex)
@@ -588,13 +587,13 @@ namespace BriraVan
 			{
                 if (!string.IsNullOrEmpty(SerialCertificado))
                 {
-                    clsCertificado webService = new clsCertificado();
-                    Basicos.clsObjetos.x509Cert = webService.GetCertificado(SerialCertificado, "");
+                    clsCertificado certificado = new clsCertificado();
+                    Basicos.clsObjetos.x509Cert = certificado.GetCertificado(SerialCertificado, "");
                     }
                 else
                 {
-                    clsCertificado webService = new clsCertificado();
-                    Basicos.clsObjetos.x509Cert = webService.GetCertificado(SerialCertificado, CaminhoCertificado);
+                    clsCertificado certificado = new clsCertificado();
+                    Basicos.clsObjetos.x509Cert = certificado.GetCertificado(SerialCertificado, CaminhoCertificado);
 				}
 			}
 			catch (CertificadoNotFoundException)
