@@ -17,7 +17,7 @@ namespace BriraVan.XML
 
         public EstoqueEnvio()
         {
-            this.Versao = Versoes.VersaoXMLReducaoZ;
+            this.Versao = Versoes.VersaoXMLEstoque;
             this.Mensagem = new FiscoEstoque();
         }
 

@@ -18,10 +18,10 @@ namespace BriraVan.XML
         {
             try
             {
-                ReducaoZ reducaoZ1 = new ReducaoZ();
-                reducaoZ1.FiscoReducaoZ = reducaoZ;
+                ReducaoZ reducaoZEnvio = new ReducaoZ();
+                reducaoZEnvio.FiscoReducaoZ = reducaoZ;
 
-                XmlDocument doc = GerarXML(reducaoZ1);
+                XmlDocument doc = GerarXML(reducaoZEnvio);
 
                 if (sXMLString == "")
                 {
@@ -121,18 +121,18 @@ namespace BriraVan.XML
                 throw new Exception("Ocorreu um erro ao gerar o arquivo xml do consulta histórico. \nErro: " + ex);
             }
         }
-        public void GerarXmlManutencao(Manutencao consulta, string nomeXml)
+        public void GerarXmlManutencao(Manutencao manutencao, string nomeXml)
         {
             try
             {
-                XmlDocument doc = GerarXML(consulta);
+                XmlDocument doc = GerarXML(manutencao);
 
                 if (sXMLString == "")
                 {
                     throw new Exception(string.Format("Não foi possivel gerar o xml {0}.", nomeXml));
                 }
 
-                string filePath = Path.Combine(clsObjetos.FolderXml, string.Format("{0}-{1}.xml", nomeXml, consulta.Mensagem.Recibo));
+                string filePath = Path.Combine(clsObjetos.FolderXml, string.Format("{0}-{1}.xml", nomeXml, manutencao.Mensagem.Recibo));
 
                 if (File.Exists(filePath))
                 {
