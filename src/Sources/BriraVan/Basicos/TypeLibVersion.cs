@@ -11,8 +11,7 @@ namespace BriraVan
 		{
 			get
 			{
-            String strVersion = typeof(TypeLibVersionAttribute).Assembly.GetName().Version.ToString();
-                return strVersion;
+                return typeof(TypeLibVersionAttribute).Assembly.GetName().Version.ToString();
             }
 		}
 	}

@@ -495,8 +495,7 @@ namespace BriraVan.WebService
                 nomeTag = "pXmlZipado";
             }
 
-            var novoXmlZip = 
-                string.Format(@"<?xml version=""1.0"" encoding=""utf-8""?>
+            return string.Format(@"<?xml version=""1.0"" encoding=""utf-8""?>
                                   <soap:Envelope xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" xmlns:soap=""http://schemas.xmlsoap.org/soap/envelope/"">
 	                                   <soap:Body>
 		                                    <Enviar xmlns=""http://tempuri.org/"">
@@ -505,8 +504,6 @@ namespace BriraVan.WebService
 	                                   </soap:Body>
                                   </soap:Envelope>", 
                 nomeTag, xmlReducaoZ);
-
-            return novoXmlZip;
         }
 
         public XmlDocument CreateSoapEnvelopeTransmitirArquivo(string sDirXML)
@@ -560,7 +557,7 @@ namespace BriraVan.WebService
 
         private string soapEnvelopTransmitirArquivo(string zipReducaoZ)
         {
-            var novoXmlZip = string.Format(@"<?xml version=""1.0"" encoding=""utf - 8""?>
+            return string.Format(@"<?xml version=""1.0"" encoding=""utf - 8""?>
                                     <soap:Envelope xmlns:xsi= ""http://www.w3.org/2001/XMLSchema-instance"" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" 
 			                                       xmlns:soap=""http://schemas.xmlsoap.org/soap/envelope/"">
 	                                    <soap:Body>
@@ -569,7 +566,6 @@ namespace BriraVan.WebService
 		                                    </TransmitirArquivo>
 	                                    </soap:Body>
                                     </soap:Envelope>", zipReducaoZ);
-            return novoXmlZip;
         }
 
         private XmlDocument CreateSoapEnvelopeConsultar(string xmlManutencao)

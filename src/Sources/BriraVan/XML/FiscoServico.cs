@@ -49,8 +49,6 @@ namespace BriraVan.XML {
             this.CodigoProprio = string.Empty;
             this.Quantidade = 0;
             this.Unidade = string.Empty;
-            this.Quantidade = 0;
-            this.Unidade = string.Empty;
             this.ValorAcrescimo = 0;
             this.ValorCancelamento = 0;
             this.ValorDesconto = 0;

@@ -131,7 +131,7 @@ namespace BriraVan
 			{
 				get
 				{
-					return this.CRZ.ToString().FormatarTexto(4, '0').Right(4).ToString();
+					return this.CRZ.ToString().FormatarTexto(4, '0').Right(4);
 				}
 				set
 				{
@@ -146,7 +146,7 @@ namespace BriraVan
 			{
 				get
 				{
-					return this.COO.ToString().FormatarTexto(9, '0').Right(9).ToString();
+					return this.COO.ToString().FormatarTexto(9, '0').Right(9);
 				}
 				set
 				{
@@ -161,7 +161,7 @@ namespace BriraVan
 			{
 				get
 				{
-					return this.CRO.ToString().FormatarTexto(3, '0').Right(3).ToString();
+					return this.CRO.ToString().FormatarTexto(3, '0').Right(3);
 				}
 				set
 				{
