@@ -435,8 +435,6 @@ namespace BriraVan.WebService
             StringBuilder sb = new StringBuilder();
             StringBuilder sbXML = new StringBuilder();
 
-            string nomeZip = "pXml";
-
             if (ehZipado)
             {
                 string dirZip = sDirXML.Replace(".xml", ".zip");
@@ -483,7 +481,7 @@ namespace BriraVan.WebService
                 }
             }
 
-            soapEnvelopeDocument.LoadXml(soapEnvelopEnviar(sbXML.ToString(), nomeZip, ehZipado));
+            soapEnvelopeDocument.LoadXml(soapEnvelopEnviar(sbXML.ToString(), "pXml", ehZipado));
             return soapEnvelopeDocument;
         }
 
