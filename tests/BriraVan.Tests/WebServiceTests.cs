@@ -118,8 +118,7 @@ namespace BriraVan.Tests
             const string ie = "251234567";
             EnviarReducaoZ(ie);
             enviar.EnviarEstoque(Auxiliar.NovoEstoque(ie, "2026-11-30"), UF, Ambiente);
-            // Sem certificado nesta Enviar; clsObjetos é estático e ainda guarda o dos testes anteriores
-            clsObjetos.x509Cert = null;
+            // Sem certificado nesta Enviar
             enviar.CaminhoCertificado = null;
             string recusado = enviar.EnviarConsultarReducaoZ(Auxiliar.NovaReducaoZ(ie, "2026-12-10"), "", UF, Ambiente).Recibo;
 
@@ -229,14 +228,20 @@ namespace BriraVan.Tests
         [Fact]
         public void Arquivo_sem_certificado_e_recusado()
         {
-            // Sem certificado nesta Enviar; clsObjetos é estático e ainda guarda o dos testes anteriores
-            clsObjetos.x509Cert = null;
+            // Sem certificado nesta Enviar: o do envio anterior, que ficou em clsObjetos, não assina
+            EnviarReducaoZ();
             enviar.CaminhoCertificado = null;
 
             FiscoResposta resposta = enviar.EnviarConsultarReducaoZ(Auxiliar.NovaReducaoZ(), "", UF, Ambiente);
 
             Assert.Equal(Rejeitado, resposta.Codigo);
             Assert.Equal("Arquivo sem assinatura digital", resposta.Mensagem);
+
+            // Um serial que não está no repositório é erro, não um envio sem assinatura
+            enviar.SerialCertificado = "00DEADBEEF";
+            resposta = enviar.EnviarConsultarReducaoZ(Auxiliar.NovaReducaoZ(), "", UF, Ambiente);
+            Assert.Equal(999, resposta.Codigo);
+            Assert.Equal("Certificado de serial 00DEADBEEF não encontrado.", resposta.Mensagem);
         }
 
         [Fact]

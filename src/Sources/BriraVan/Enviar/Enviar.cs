@@ -596,8 +596,10 @@ namespace BriraVan
                     Basicos.clsObjetos.x509Cert = certificado.GetCertificado(SerialCertificado, CaminhoCertificado);
 				}
 			}
-			catch (CertificadoNotFoundException)
+			catch (CertificadoNotFoundException) when (string.IsNullOrEmpty(SerialCertificado))
 			{
+				// Sem certificado informado, segue sem assinar e sem o de uma configuração anterior
+				Basicos.clsObjetos.x509Cert = null;
 			}
 			catch (Exception ex)
 			{
