@@ -124,6 +124,7 @@ namespace BriraVan.Tests
 
             FiscoResposta resposta = enviar.ConsultarPendenciasContribuinte(ie, UF, Ambiente);
             Assert.Equal(0, resposta.Codigo);
+            Assert.Equal("Operação realizada", resposta.CodigoDescricao);
             Assert.EndsWith("-result.xml", resposta.CaminhoXML);
             Assert.Contains(recusado, File.ReadAllText(resposta.CaminhoXML));
 

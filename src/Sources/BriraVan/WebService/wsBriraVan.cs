@@ -255,7 +255,7 @@ namespace BriraVan.WebService
 
             retorno.Mensagem = string.Empty;
             retorno.Codigo = status.SituacaoOperacaoCodigo;
-            retorno.CodigoDescricao = status.SituacaoOperacaoDescricao + "(Erro ao enviar)";
+            retorno.CodigoDescricao = status.SituacaoOperacaoDescricao + (status.SituacaoOperacaoCodigo > 0 ? "(Erro ao enviar)" : "");
             retorno.Mensagem = sXML;
 
 
