@@ -3,6 +3,7 @@ using System.IO;
 using System.Security.Cryptography.X509Certificates;
 using System.Xml;
 using BriraVan.Basicos;
+using BriraVan.XML;
 using Xunit;
 
 namespace BriraVan.Tests
@@ -20,9 +21,14 @@ namespace BriraVan.Tests
             ptBR.NumberFormat.NumberDecimalSeparator = ",";
             ptBR.NumberFormat.NumberGroupSeparator = ".";
             CultureInfo.CurrentCulture = ptBR;
+            // Um totalizador de nome já presente junta-se ao existente, também com o que recebe depois
+            FiscoReducaoZ reducaoZ = Auxiliar.NovaReducaoZ();
+            TotalizadorParcial outroIsento = new TotalizadorParcial { Nome = "I1", Valor = 2 };
+            reducaoZ.FiscoEcf.FiscoDadosReducaoZ.addTotalizadorParcial(outroIsento);
+            outroIsento.ProdutosServicos.addProduto(new FiscoProduto { Descricao = "Laranja", CodigoProprio = "21", Quantidade = 1, Unidade = "KG", ValorTotalLiquido = 2 });
             try
             {
-                Assert.True(enviar.GerarExportarArquivoReducaoZ(Auxiliar.NovaReducaoZ(), pasta, 3, 7, "2026-12-09"));
+                Assert.True(enviar.GerarExportarArquivoReducaoZ(reducaoZ, pasta, 3, 7, "2026-12-09"));
             }
             finally
             {
@@ -45,8 +51,10 @@ namespace BriraVan.Tests
             Assert.Equal("00000000123450", doc.SelectSingleNode("//VendaBrutaDiaria").InnerText);
             Assert.Equal("000000000009876543", doc.SelectSingleNode("//GT").InnerText);
             Assert.Equal(2, doc.SelectNodes("//TotalizadorParcial").Count);
-            Assert.Equal(3, doc.SelectNodes("//Produto").Count);
+            Assert.Equal(4, doc.SelectNodes("//Produto").Count);
             Assert.Equal("30.50", doc.SelectSingleNode("//TotalizadorParcial/Valor").InnerText);
+            Assert.Equal("6.00", doc.SelectSingleNode("//TotalizadorParcial[Nome='I1']/Valor").InnerText);
+            Assert.Equal(2, doc.SelectNodes("//TotalizadorParcial[Nome='I1']//Produto").Count);
             Assert.Equal("1.25", doc.SelectSingleNode("//TotalizadorParcial[Nome='I1']//Quantidade").InnerText);
         }
 

@@ -230,9 +230,13 @@ namespace BriraVan
 				{
 					TotalizadoresParciais.Add(totParc);
 				}
-				else
+				else if (tot != totParc)
 				{
-					totParc = tot;
+					//O do chamador toma o lugar do existente, com o valor e os itens deste.
+					totParc.Valor += tot.Valor;
+					totParc.ProdutosServicos.FiscoProduto.InsertRange(0, tot.ProdutosServicos.FiscoProduto);
+					totParc.ProdutosServicos.FiscoServico.InsertRange(0, tot.ProdutosServicos.FiscoServico);
+					TotalizadoresParciais[TotalizadoresParciais.IndexOf(tot)] = totParc;
 				}
 			}
 			public TotalizadorParcial addTotalizadorParcialNome(string nome)
