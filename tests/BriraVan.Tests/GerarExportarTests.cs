@@ -16,16 +16,17 @@ namespace BriraVan.Tests
             string pasta = Auxiliar.NovaPasta();
             Enviar enviar = Auxiliar.NovoEnviar(pasta);
 
-            // Um PAF-ECF em pt-BR (vírgula decimal) não pode escrever "30,50" no XML
-            CultureInfo cultura = CultureInfo.CurrentCulture, ptBR = (CultureInfo)CultureInfo.InvariantCulture.Clone();
-            ptBR.NumberFormat.NumberDecimalSeparator = ",";
-            ptBR.NumberFormat.NumberGroupSeparator = ".";
-            CultureInfo.CurrentCulture = ptBR;
             // Um totalizador de nome já presente junta-se ao existente, também com o que recebe depois
             FiscoReducaoZ reducaoZ = Auxiliar.NovaReducaoZ();
             TotalizadorParcial outroIsento = new TotalizadorParcial { Nome = "I1", Valor = 2 };
             reducaoZ.FiscoEcf.FiscoDadosReducaoZ.addTotalizadorParcial(outroIsento);
             outroIsento.ProdutosServicos.addProduto(new FiscoProduto { Descricao = "Laranja", CodigoProprio = "21", Quantidade = 1, Unidade = "KG", ValorTotalLiquido = 2 });
+
+            // Um PAF-ECF em pt-BR (vírgula decimal) não pode escrever "30,50" no XML
+            CultureInfo cultura = CultureInfo.CurrentCulture, ptBR = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            ptBR.NumberFormat.NumberDecimalSeparator = ",";
+            ptBR.NumberFormat.NumberGroupSeparator = ".";
+            CultureInfo.CurrentCulture = ptBR;
             try
             {
                 Assert.True(enviar.GerarExportarArquivoReducaoZ(reducaoZ, pasta, 3, 7, "2026-12-09"));
